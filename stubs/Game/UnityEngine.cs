@@ -44,13 +44,12 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Forgets every object and starts the clocks again.</summary>
+        /// <summary>Unloads the scene, destroying every object; the clocks run on, as Unity's do.</summary>
         public static void Reset()
         {
+            foreach (Component component in components.ToList())
+                Call(component, "OnDestroy");
             components.Clear();
-            Time.frameCount = 0;
-            Time.unscaledTime = 0f;
-            AudioSettings.dspTime = 0;
             Input.Reset();
         }
 
