@@ -27,7 +27,8 @@ namespace AlarmClock.Service
         private static void t_Elapsed(object sender, ElapsedEventArgs e)
         {
             DateTime now = DateTime.Now;
-            DateTimeMinteChanged?.BeginInvoke(now, null, null);
+            // Delegate.BeginInvoke is not supported on .NET; the handlers run on the thread pool instead.
+            System.Threading.Tasks.Task.Run(() => DateTimeMinteChanged?.Invoke(now));
             t.Interval = GetInterval();
             t.Start();
         }
