@@ -17,6 +17,8 @@ public partial class DrawerSetting : UserControl
     {
         InitializeComponent();
         this.shortname = shortName;
+        cbLanguage.ItemsSource = new[] { new LanguageItem { ShortName = "en-US", Name = "English" }, new LanguageItem { ShortName = "zh-CN", Name = "简体中文" } };
+        cbAutoLauch.IsChecked = ClockConfig.Instance.IsAutoLaunch;
 
         this.Loaded += DrawerSetting_Loaded;
     }

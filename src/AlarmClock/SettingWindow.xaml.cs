@@ -412,8 +412,10 @@ namespace AlarmClock
             SettingService.Instance.Language = obj;
             Application.Current.Dispatcher.Thread.CurrentUICulture = new System.Globalization.CultureInfo(obj);
 
-            //释放老资源
-            Application.Current.Resources.MergedDictionaries.Remove(Application.Current.Resources.MergedDictionaries.FirstOrDefault(v => v.Source.ToString().Contains("Lang_")));
+            ClockConfig.Instance.SelectLanguageName = obj;
+
+            //释放老资源: the dictionary loaded at start-up has no Source
+            Application.Current.Resources.MergedDictionaries.Remove(Application.Current.Resources.MergedDictionaries.FirstOrDefault(v => v.Source == null || v.Source.ToString().Contains("Lang_")));
 
             // e.g. "de-DE" loads /Lang/Lang_de-DE.xaml.
             ResourceDictionary resourceObject = new ResourceDictionary() { Source = new Uri($"/Lang/Lang_{obj}.xaml", UriKind.Relative) };
@@ -434,6 +436,7 @@ namespace AlarmClock
         /// <param name="ret"></param>
         private void Ds_OnAutoLaunchChanged(bool ret)
         {
+            ClockConfig.Instance.IsAutoLaunch = ret;
             var t = new AutoLaunchService();
             if (ret)
             {
@@ -445,6 +448,18 @@ namespace AlarmClock
             }
         }
         #endregion
+
+        /// <summary>
+        /// The chosen style is kept, and the clock windows take it from there.
+        /// </summary>
+        private void lsStyle_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Rebuilding the list on a language change clears the selection; that is not a choice.
+            if (lsStyle.SelectedValue is string style)
+            {
+                ClockConfig.Instance.ClockStyle = style;
+            }
+        }
 
         private void Start_Click(object sender, RoutedEventArgs e)
         {

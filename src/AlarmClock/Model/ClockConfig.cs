@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.ComponentModel;
 using System.IO;
 
 namespace AlarmClock.Model
@@ -7,7 +8,7 @@ namespace AlarmClock.Model
     /// <summary>
     /// The clock's saved settings, kept as JSON in the user's application data.
     /// </summary>
-    public class ClockConfig
+    public class ClockConfig : INotifyPropertyChanged
     {
         static readonly string ConfigPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AlarmClock", "ClockConfig.json");
 
@@ -48,12 +49,24 @@ namespace AlarmClock.Model
 
         public bool IsAutoLaunch { get; set; }
 
+        string clockStyle = "Digital";
+
         /// <summary>
-        /// The StyleName of the chosen clock style and its colour index.
+        /// The StyleName of the chosen clock style, which open clock windows follow, and its colour index.
         /// </summary>
-        public string ClockStyle { get; set; } = "Digital";
+        public string ClockStyle
+        {
+            get => clockStyle;
+            set
+            {
+                clockStyle = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ClockStyle)));
+            }
+        }
 
         public int ClockStyleColor { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public void Save()
         {
