@@ -38,9 +38,8 @@ namespace AlarmClock
         {
             base.OnStartup(e);
             // If Application_Startup is attached to Startup, it runs inside base.OnStartup. This
-            // line then overwrites its value with CurrentCulture, the format culture, instead of
-            // CurrentUICulture.
-            var currentCultureName = System.Globalization.CultureInfo.CurrentCulture.Name;
+            // line keeps its value: CurrentUICulture, the culture that chose the resources.
+            var currentCultureName = System.Globalization.CultureInfo.CurrentUICulture.Name;
             Calculator.Controls.SettingService.Instance.Language = currentCultureName;
         }
 

@@ -57,10 +57,12 @@ public partial class ClockPoint : UserControl
 
     public void Rotation(double angle)
     {
-        // A target below the current angle means the hand has wrapped past 12. Snapping to 0 first
-        // makes the animation run forward instead of sweeping back.
+        // A target below the current angle means the hand has wrapped past 12. Removing the held
+        // animation and snapping to 0 first makes the animation run forward instead of sweeping
+        // back.
         if (rt.Angle > angle)
         {
+            this.rt.BeginAnimation(RotateTransform.AngleProperty, null);
             this.rt.SetCurrentValue(RotateTransform.AngleProperty, 0d);
         }
 

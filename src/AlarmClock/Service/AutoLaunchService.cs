@@ -37,6 +37,7 @@ namespace AlarmClock.Service
             if (Rkey == null)
                 Rkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
             Rkey.SetValue(name, exePath);
+            Rkey.Close();
         }
 
         /// <summary> 
@@ -101,6 +102,7 @@ namespace AlarmClock.Service
                 Rkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
             // Passing false means a missing value is not treated as an error.
             Rkey.DeleteValue(name, false);
+            Rkey.Close();
         }
 
         public async void AutoLaunchEnable_UWP()

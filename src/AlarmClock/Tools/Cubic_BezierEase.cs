@@ -53,6 +53,17 @@ namespace AlarmClock.Tools
             // With these points B=0, D=3 and E=-2, so y(t) = -2t³ + 3t². For example, t=0.5 gives
             // 0.5 and t=1 gives 1.
             double E = p3.Y - p0.Y - B - D;
+            // x(t) = F·t³ + C·t² + A·t rises from 0 to 1, so halving [0, 1] finds the t whose x is
+            // the given time; y is taken at that t.
+            double F = p3.X - p0.X - A - C, time = t, low = 0, high = 1;
+            for (int i = 0; i < 30; i++)
+            {
+                t = (low + high) / 2;
+                if (F * t * t * t + C * t * t + A * t + p0.X < time)
+                    low = t;
+                else
+                    high = t;
+            }
 
             double t_cube = t * t * t;
             double t_square = t * t;

@@ -119,10 +119,14 @@ namespace AlarmClock.Tools
         public bool RestoreToWindow(IntPtr handler)
         {
             // After SendToBackground the previous parent is the WorkerW, so the first pass
-            // reparents and reports false. The loop exits only on a later pass.
+            // reparents and reports false. The loop exits on a later pass, or when SetParent fails.
             while (ResotoreToWindowX(handler) == false)
             {
                 // 不停循环调用，直到成功。
+                if (System.Runtime.InteropServices.Marshal.GetLastPInvokeError() != 0)
+                {
+                    return false;
+                }
             }
             // Done after detaching, so the repaint covers the area the embedded window occupied.
             clearDesktop();//刷新桌面来获取新的壁纸资源
@@ -163,6 +167,7 @@ namespace AlarmClock.Tools
         IntPtr GetWorkerW()
         {
             // 1、找到Progman窗口
+            workerw = IntPtr.Zero;
             progman = Win32API.FindWindow("Progman", null);
             // 2、发送桌面激活状态命令
             IntPtr ret;
