@@ -30,8 +30,9 @@ namespace AlarmClock
                 int size = BitConverter.ToInt32(bytes, at + 4);
                 int payload = at + 8;
                 // A negative size or a chunk that runs past the end stops the walk. If no data
-                // chunk was read before that point, the result is "no audio".
-                if (size < 0 || payload + size > bytes.Length) break;
+                // chunk was read before that point, the result is "no audio". The size is compared
+                // with what remains, so a size near the 32-bit maximum cannot overflow the sum.
+                if (size < 0 || size > bytes.Length - payload) break;
 
                 if (tag == "fmt " && size >= 16)
                 {

@@ -103,6 +103,7 @@ namespace AlarmClock.Tests
         [InlineData("8-bit", "not mono 16-bit PCM")]
         [InlineData("no data", "no audio")]
         [InlineData("data before format", "no audio")]
+        [InlineData("chunk size near the 32-bit maximum", "no audio")]
         public void WavRefusesWhatIsNotMono16BitPcm(string kind, string problem)
         {
             byte[] data = Chunk("data", new byte[] { 0, 64 });
@@ -112,6 +113,7 @@ namespace AlarmClock.Tests
                 "stereo" => Riff(Format(1, 2, 16), data),
                 "8-bit" => Riff(Format(1, 1, 8), data),
                 "no data" => Riff(Format(1, 1, 16)),
+                "chunk size near the 32-bit maximum" => Riff(Format(1, 1, 16), Concat(Text("LIST"), BitConverter.GetBytes(int.MaxValue - 8)), data),
                 _ => Riff(data, Format(1, 1, 16)),
             };
             Assert.False(Wav.TryRead(bytes, out _, out _, out string said));
