@@ -167,6 +167,8 @@ namespace AlarmClock
                 {
                     // The flag limits playback to one start per matching minute. Stopping with
                     // button1 leaves it set, so the alarm does not restart later in that minute.
+                    // The lock keeps the seek bar's test sound off the player while it starts.
+                    lock (timer)
                     if (!alarmStartedFlag)
                     {
                         alarmStartedFlag = true;
@@ -357,6 +359,7 @@ namespace AlarmClock
             // Moving the thumb here therefore cuts off a ringing alarm.
             seekBar1.StopTrackingTouch += (sender, e) =>
             {
+                lock (timer)
                 if (volume > 0)
                 {
                     audioManager.SetStreamVolume(Stream.Music, volume, 0);
