@@ -27,8 +27,7 @@ public partial class ClockPoint : UserControl
     {
         // Sets the first angle directly, without animation. For example, 15 × 6 degrees per unit =
         // 90 degrees.
-        var time = this.PointerTimer - 0;
-        rt.Angle = time * this.IntervalAngleByOne;
+        rt.Angle = this.PointerTimer * this.IntervalAngleByOne;
 
         this.UILoaded = true;
     }
