@@ -173,7 +173,7 @@ namespace AlarmClock.Tools
             IntPtr ret;
             // The 1000 ms timeout keeps an unresponsive Progman from blocking this thread. The
             // reply is ignored, and success shows only through the enumeration below.
-            Win32API.SendMessageTimeout(progman, 0x052C, new IntPtr(0), IntPtr.Zero, SendMessageTimeoutFlags.SMTO_NORMAL, 1000, out ret);
+            Win32API.SendMessageTimeout(progman, 0x052C, IntPtr.Zero, IntPtr.Zero, SendMessageTimeoutFlags.SMTO_NORMAL, 1000, out ret);
             Win32API.EnumWindows(new EnumWindowsProc((IntPtr tophandle, IntPtr topparamhandle) =>
             {
                 // 3、查找包含SHELLDLL_DefView的窗口，再取其后的WorkerW
