@@ -83,7 +83,7 @@ namespace AlarmClock
                 new ConfigDescription("Alarm bell volume.", new AcceptableValueRange<float>(0f, 1f)));
             sound = Config.Bind("Alarm", "Alarm sound", AlarmSound.WarmClock,
                 "Which bell rings. A change applies from the next alarm.");
-            bellTone = Config.Bind("Alarm", "Bell tone", 50,
+            bellTone = Config.Bind("Alarm", "Bell tone", AlarmSounds.NeutralTone,
                 new ConfigDescription("Lower values sound deeper and heavier, higher values brighter and smaller. 50 is each sound's natural tone.",
                     new AcceptableValueRange<int>(0, 100)));
             controlsTooltip = Config.Bind("Display", "Show controls tooltip", true,
