@@ -461,7 +461,7 @@ namespace AlarmClock
             }
         }
 
-        private void Start_Click(object sender, RoutedEventArgs e)
+        private void Rate_Click(object sender, RoutedEventArgs e)
         {
             var link = new LinkService();
             // Opens the Microsoft Store review page through the ms-windows-store protocol.
