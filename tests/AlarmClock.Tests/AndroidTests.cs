@@ -39,6 +39,12 @@ namespace AlarmClock.Tests
         private static void Save(int hours, int minutes, int volume) =>
             Application.Context.GetSharedPreferences("Status", FileCreationMode.Private).Edit().PutInt("Hours", hours).PutInt("Minutes", minutes).PutInt("Volume", volume).Commit();
 
+        /// <summary>Lets the activity's timer run until the condition holds, at most 5 s: its first tick can be late on a busy machine.</summary>
+        private void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++) host.Run("wait 0.1");
+        }
+
         private static bool Playing(string sound) => Array.IndexOf(MediaPlayer.NowPlaying, sound) >= 0;
 
         /// <summary>Picks the current hour and minute, away from the minute's last seconds.</summary>
@@ -51,7 +57,8 @@ namespace AlarmClock.Tests
         [Fact]
         public void A1_TheTimerShowsTheLiveClock()
         {
-            Launch("wait 1");
+            Launch();
+            WaitFor(() => Text("textView1") != "");
             DateTime now = DateTime.Now;
             Assert.Equal(now.Hour < 12 ? "AM" : "PM", Text("textView1"));
             Assert.Matches(@"^(1[0-2]|[1-9]):[0-5]\d$", Text("textView2"));
@@ -122,7 +129,7 @@ namespace AlarmClock.Tests
         {
             Launch(Now());
             host.Run("tap button2");
-            host.Run("wait 1");
+            WaitFor(() => Playing("Alarm.mp3") && host.View("button1").Enabled);
             Assert.True(Playing("Alarm.mp3"));
             Assert.True(host.View("button1").Enabled);
             Assert.False(host.View("button2").Enabled);
